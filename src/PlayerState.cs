@@ -142,6 +142,7 @@ public class PlayerState : MonoBehaviour
     {
         var item1 = arg[0];
         var item2 = arg[1];
+        IsHoldingItem = false;
 
         int quadrant = GetQuadrant(item2.AttachmentPoint);
         CurrentState.RemoveItem(item2.Code, quadrant);
@@ -151,7 +152,7 @@ public class PlayerState : MonoBehaviour
         item2.AddType(item1.type);
         CurrentState.AddItem(item2.Code, quadrant);
 
-        combiner.CreateCombinedItem(item1, item2, item2.AttachmentPoint);
+        items.Add(combiner.CreateCombinedItem(item1, item2, item2.AttachmentPoint));
         SpawnParticleEffect(item2.AttachmentPoint, combineEffect);
 
         SendMessage("PlayerActed");
