@@ -13,7 +13,11 @@ public static class Program {
         Host.Start(args.Length > 0 ? int.Parse(args[0]) : (int?)null);
         string line;
         while ((line = Console.ReadLine()) != null) {
-            Host.Run(line);
+            try {
+                Host.Run(line);
+            } catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException) {
+                Host.Run("help");
+            }
         }
     }
 }
@@ -101,7 +105,7 @@ public static class Host {
         foreach (var go in Object.FindObjectsOfType<GameObject>().Where(o => o.hideFlags != HideFlags.HideInHierarchy)) {
             var t = go.transform;
             var text = $"{go.name} | position {t.position} | rotation {t.rotation.eulerAngles}";
-            var screen = go.GetComponent<Graphic>() != null ? t.position : Camera.main?.WorldToScreenPoint(t.position);
+            var screen = go.GetComponent<Graphic>() != null ? t.position + Vector3.forward : Camera.main?.WorldToScreenPoint(t.position);
             if (screen.HasValue && screen.Value.z > 0) {
                 text += $" | screen ({screen.Value.x:F0}, {screen.Value.y:F0})";
             }
