@@ -70,7 +70,7 @@ public static class Host {
                 Click(0, button);
                 break;
             case "wait":
-                for (int frames = (int)Math.Ceiling(Number(1) / Time.deltaTime - 1e-3); frames > 0; frames--) {
+                for (int frames = Math.Max(1, (int)Math.Ceiling(Number(1) / Time.deltaTime - 1e-3)); frames > 0; frames--) {
                     Engine.Frame();
                 }
                 break;

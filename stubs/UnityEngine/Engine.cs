@@ -178,7 +178,7 @@ namespace UnityEngine {
         public static float time => frameCount * deltaTime;
     }
 
-    public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Space = 32 }
 
     public static class Input {
         internal static readonly bool[] held = new bool[3], down = new bool[3];
@@ -198,7 +198,7 @@ namespace UnityEngine {
         public static int height => 720;
     }
 
-    public enum CursorMode { Auto, ForceSoftware }
+    public enum CursorMode { Auto }
 
     public static class Cursor {
         /// <summary>The texture last set, for the host to show.</summary>

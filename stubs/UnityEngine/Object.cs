@@ -50,7 +50,6 @@ namespace UnityEngine {
         public Transform transform { get; }
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components) : this(name, false) {
             foreach (var type in components) {
                 AddComponent(type);
