@@ -66,15 +66,14 @@ namespace UnityEngine {
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         Component AddComponent(Type type) {
-            var component = (Component)Activator.CreateInstance(type);
-            component.gameObject = this;
-            components.Add(component);
+            var component = AddCopy(type);
             // Objects made for a scene wake when the whole scene is built; prefabs never do.
             if (!isPrefab && !destroyed && !Engine.building) {
                 Engine.Awake(component);
             }
             return component;
         }
+        /// <summary>Adds the component without waking it, for Instantiate to fill in first.</summary>
         internal Component AddCopy(Type type) {
             var component = (Component)Activator.CreateInstance(type);
             component.gameObject = this;
