@@ -90,7 +90,7 @@ public class Menu : MonoBehaviour {
         yield return StartCoroutine(FadeGraphicCoroutine(button.image, targetAlpha, time));
     }
     /// <summary>
-    /// Starts from the current alpha, whatever it is. A time of zero changes nothing.
+    /// Starts from the current alpha, whatever it is. A time of zero sets the target at once.
     /// </summary>
     IEnumerator FadeGraphicCoroutine(Graphic image, float targetAlpha, float time) {
         float elapsedTime = 0;
@@ -103,6 +103,7 @@ public class Menu : MonoBehaviour {
             elapsedTime += Time.deltaTime;
             yield return null;
         }
+        SetAlpha(image, targetAlpha);
     }
     void SetAlpha(Graphic image, float alpha) {
         Color color = image.color;

@@ -105,6 +105,7 @@ public class Monk : MonoBehaviour {
             elapsedTime += Time.deltaTime;
             yield return null;
         }
+        SetAlpha(renderer, targetAlpha);
     }
     void SetAlpha(SpriteRenderer renderer, float alpha) {
         Color color = renderer.color;

@@ -24,9 +24,12 @@ public class PlayerState : MonoBehaviour
 
     private ItemCombiner combiner;
 
+    private Dictionary<Item, Coroutine> landings;
+
     private void Start()
     {
         items = new List<Item>();
+        landings = new Dictionary<Item, Coroutine>();
         combiner = GetComponent<ItemCombiner>();
         Reset();
     }
@@ -59,6 +62,15 @@ public class PlayerState : MonoBehaviour
     {
         IsHoldingItem = true;
 
+        // An item caught again before it landed is not in CurrentState yet: only its landing
+        // stops, and previousState stays as it was.
+        if (landings.Remove(item, out Coroutine landing))
+        {
+            StopCoroutine(landing);
+            item.PickedUp();
+            return;
+        }
+
         // Snapshot taken before removal so the state can be compared once the item lands; if it
         // lands back in the same quadrant no action is reported.
         previousState = DeepClone.Clone(CurrentState);
@@ -82,7 +94,7 @@ public class PlayerState : MonoBehaviour
     private void ItemDropped(Item item)
     {
         IsHoldingItem = false;
-        StartCoroutine(WaitForLandingCoroutine(item));
+        landings[item] = StartCoroutine(WaitForLandingCoroutine(item));
     }
 
     private IEnumerator WaitForLandingCoroutine(Item item)
@@ -97,6 +109,7 @@ public class PlayerState : MonoBehaviour
             // pickup alone counts as the action.
             if (item.AttachmentPoint.y < 0)
             {
+                landings.Remove(item);
                 // Equals sorts both states' lists in place, which is harmless because order within
                 // a quadrant does not matter.
                 if (!CurrentState.Equals(previousState))
@@ -112,6 +125,7 @@ public class PlayerState : MonoBehaviour
             yield return null;
         }
 
+        landings.Remove(item);
         int quadrant = GetQuadrant(item.AttachmentPoint);
         CurrentState.AddItem(item.Code, quadrant);
 

@@ -47,8 +47,7 @@ public class Tutorial : MonoBehaviour
         float elapsedTime = 0;
         float initialAlpha = image.color.a;
 
-        // The loop exits before progress reaches 1, so the final alpha can fall just short of the
-        // target.
+        // The loop exits before progress reaches 1, so the target is set once it ends.
         while (elapsedTime < time)
         {
             float progress = elapsedTime / time;
@@ -56,6 +55,8 @@ public class Tutorial : MonoBehaviour
             elapsedTime += Time.deltaTime;
             yield return null;
         }
+
+        SetAlpha(image, targetAlpha);
     }
 
     private void SetAlpha(Graphic image, float alpha)

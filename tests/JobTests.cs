@@ -112,6 +112,12 @@ public class JobTests {
         Assert.DoesNotContain("GoodBell", back);
         Assert.DoesNotContain("error:", back);
         Assert.Contains("error: You have failed!", Move(0, 1));
+
+        // Caught again before it lands, then put down: the one act is judged once.
+        Main();
+        var caught = Run("mouse " + SpawnAt[Lizard], "click", "mouse " + PutDown[1], "click", "click", "mouse " + PutDown[0], "click", "wait 1");
+        Assert.Contains("sound: GoodBell", caught);
+        Assert.DoesNotContain("error:", caught);
     }
 
     [Fact]

@@ -115,6 +115,7 @@ namespace UnityEngine {
             coroutine.Step();
             return coroutine;
         }
+        public void StopCoroutine(Coroutine routine) => routine.done = true;
         public void StopAllCoroutines() {
             foreach (var c in Engine.coroutines.Where(c => c.owner == (object)this)) {
                 c.done = true;
