@@ -36,7 +36,7 @@ public class ItemCombiner : MonoBehaviour {
             return null;
         }
 
-        GameObject newObj = Instantiate(newPrefab.gameObject, position, newPrefab.transform.rotation) as GameObject;
+        GameObject newObj = Instantiate(newPrefab.gameObject, position, newPrefab.transform.rotation);
         Item item = newObj.GetComponent<Item>();
         // The object is spawned at position first, then shifted so its centre of mass sits there.
         item.SetPosition(position);
