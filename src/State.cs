@@ -276,10 +276,10 @@ public class State
 
     private static bool IsBasic(int itemCode)
     {
-        var book = 8;
-        var poison = 1;
-        var lizard = 4;
-        var salt = 2;
+        var book = (int)Item.Type.Book;
+        var poison = (int)Item.Type.Poison;
+        var lizard = (int)Item.Type.Lizard;
+        var salt = (int)Item.Type.Salt;
 
         // Only single-flag codes are basic, so combined items can never be combined again.
         return itemCode == book || itemCode == poison || itemCode == lizard || itemCode == salt;
@@ -289,8 +289,8 @@ public class State
     {
         var bothBasic = IsBasic(item1) && IsBasic(item2);
         // Two identical basic items cannot combine, since OR would leave the code unchanged.
-        var notItems = item1 != item2;
+        var differentItems = item1 != item2;
 
-        return bothBasic && notItems;
+        return bothBasic && differentItems;
     }
 }
