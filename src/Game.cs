@@ -37,16 +37,16 @@ public class Game : MonoBehaviour {
         if(Input.GetKeyDown(KeyCode.Space)) {
             Success();
         }
-        bool holding = UpdateMouseTracking();
+        bool mouseStopped = UpdateMouseTracking();
         // Monks react only on the frame the mouse comes to rest while an item is held. They judge
         // the state that item would produce against the next expected step.
         if(player.IsHoldingItem && player.ProspectiveState != null) {
             if(ritual[ritualIndex].Equals(player.ProspectiveState)) {
-                if(holding) {
+                if(mouseStopped) {
                     monks.GoodBehavior();
                 }
             } else {
-                if(holding) {
+                if(mouseStopped) {
                     monks.BadBehavior();
                 }
             }
@@ -65,14 +65,14 @@ public class Game : MonoBehaviour {
         }
         mousePos = Input.mousePosition;
 
-        bool returnVal = false;
+        bool mouseStopped = false;
         // True only on the first still frame after movement, so one pause gives one reaction.
         if(mouseMovedLastFrame && !mouseMovingNow) {
-            returnVal = true;
+            mouseStopped = true;
         }
         mouseMovedLastFrame = mouseMovingNow;
 
-        return returnVal;
+        return mouseStopped;
     }
 
     void PlayerActed() {

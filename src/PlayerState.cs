@@ -136,13 +136,13 @@ public class PlayerState : MonoBehaviour
         }
     }
 
-    private void CombineConsidered(List<Item> arg)
+    private void CombineConsidered(List<Item> pair)
     {
         ProspectiveState = DeepClone.Clone(CurrentState);
 
-        // arg holds exactly two items; the combined item takes item2's quadrant.
-        var item1 = arg[0];
-        var item2 = arg[1];
+        // pair holds exactly two items; the combined item takes item2's quadrant.
+        var item1 = pair[0];
+        var item2 = pair[1];
 
         int quadrant = GetQuadrant(item2.AttachmentPoint);
         ProspectiveState.RemoveItem(item2.Code, quadrant);
@@ -152,10 +152,10 @@ public class PlayerState : MonoBehaviour
         ProspectiveState.AddItem(newCode, quadrant);
     }
 
-    private void CombineAttempted(List<Item> arg)
+    private void CombineAttempted(List<Item> pair)
     {
-        var item1 = arg[0];
-        var item2 = arg[1];
+        var item1 = pair[0];
+        var item2 = pair[1];
         IsHoldingItem = false;
 
         int quadrant = GetQuadrant(item2.AttachmentPoint);
